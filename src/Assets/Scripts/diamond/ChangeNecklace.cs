@@ -1,0 +1,206 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public class ChangeNecklace : MonoBehaviour
+{
+
+    private bool _nowNecklaceBtn = true;
+
+    // 값이 바뀔 때마다 버튼 목록 전환
+    private bool nowNecklaceBtn
+    {
+        get
+        {
+            return _nowNecklaceBtn;
+        }
+        set
+        {
+            _nowNecklaceBtn = value;
+            foreach (GameObject go in necklaceBtns)
+            {
+                go.SetActive(value);
+            }
+            foreach (GameObject go in diamondBtns)
+            {
+                go.SetActive(!value);
+            }
+            float spacing = 300f - (value ? necklaceBtns[0] : diamondBtns[0]).GetComponent<RectTransform>().rect.width;
+            content.GetComponent<HorizontalLayoutGroup>().spacing = spacing;
+            content.GetComponent<RectTransform>().sizeDelta = new Vector2((200f + spacing) * (value ? necklaceBtns.Count : diamondBtns.Count) + 200f, 200f);
+        }
+    }
+
+    [SerializeField]
+    private GameObject diamondPrefab;
+
+    private string _nowNecklaceType = "0";
+
+    // 값이 바뀔 때마다 목걸이 이미지 교체
+    private string nowNecklaceType
+    {
+        get
+        {
+            return _nowNecklaceType;
+        }
+        set
+        {
+            _nowNecklaceType = value;
+            transform.GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/Diamond/Necklace/" + value);
+            // 기존 생성된 diamond모두 제거
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                Destroy(transform.GetChild(i).gameObject);
+            }
+        }
+    }
+
+    private int necklaceType;
+    [SerializeField]
+    private GameObject btnPrefab;
+    // 목걸이 타입별 diamond 위치 (x, y, 크기 배율)
+    private List<List<Vector3>> diamondPos = new List<List<Vector3>>
+    {
+        new List<Vector3> { new Vector3(0f, -24.5f, 1.5f) },
+        new List<Vector3> { new Vector3(1.9f, -87.2f, 1.5f) },
+        new List<Vector3> { new Vector3(-14.9f, -16.2f, 1.5f) },
+        new List<Vector3>
+        {
+            new Vector3(-117.4f, -78.8f, 1.2f),
+            new Vector3(-42.2f, -57.4f, 1.2f),
+            new Vector3(44.8f, -54.5f, 1.2f),
+            new Vector3(108.2f, -101.7f, 1.2f)
+        },
+        new List<Vector3> { new Vector3(5f, -30.2f, 1.2f) },
+        new List<Vector3> { new Vector3(3.5f, -84f, 1.2f) },
+        new List<Vector3>
+        {
+            new Vector3(12.3f, 88.5f, 1.2f),
+            new Vector3(-26f, 92.2f, 0.8f),
+            new Vector3(47f, 96.6f, 0.8f)
+        },
+        new List<Vector3> { new Vector3(3.5f, 24.4f, 1f) },
+        new List<Vector3>
+        {
+            new Vector3(-56.2f, -34.6f, 1f),
+            new Vector3(6.5f, -37.6f, 0.8f),
+            new Vector3(48.4f, -0.7f, 0.8f)
+        },
+        new List<Vector3> { new Vector3(3.1f, 88.8f, 0.8f), new Vector3(3.1f, 44.1f, 0.8f) }
+    };
+    private List<GameObject> necklaceBtns = new List<GameObject>();
+    private List<GameObject> diamondBtns = new List<GameObject>();
+    [SerializeField]
+    private RectTransform content;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        CreateBtns();
+    }
+
+    void CreateBtns()
+    {
+        for (int i = 0; i < 10; i++)
+        {
+            // 버튼 오브젝트 생성
+            GameObject go = Instantiate(btnPrefab, content);
+            
+            if(i % 2 != 0)
+            {
+                go.AddComponent<ItemLock>();
+            }
+            // 생성된 오브젝트 이름 (검색, 테스트에 편하게)
+            go.name = "necklace_" + i;
+            // 나중에 쓰려고 necklaceBtns리스트에 저장
+            necklaceBtns.Add(go);
+            // 설정할 이미지 로드
+            Sprite tempSprite = Resources.Load<Sprite>("Sprites/Diamond/Necklace/" + i);
+            // 버튼 이미지 설정
+            go.GetComponent<Image>().sprite = tempSprite;
+            // 버튼 크기 높이 150으로 조절
+            go.GetComponent<RectTransform>().sizeDelta = new Vector2(150f / tempSprite.rect.height * tempSprite.rect.width, 150f);
+
+            // 버튼이 눌릴때 실행되는 함수 추가
+            go.GetComponent<Button>().onClick.AddListener(ChangeNecklaceType);
+        }
+
+        // 버튼 간격과 스크롤 영역 크기 조정
+        float spacing = 300f - necklaceBtns[0].GetComponent<RectTransform>().rect.width;
+        content.GetComponent<HorizontalLayoutGroup>().spacing = spacing;
+        content.GetComponent<RectTransform>().sizeDelta = new Vector2((200f + spacing) * necklaceBtns.Count + 200f, 200f);
+
+        // 다이아 버튼 만들고 리스트에 추가하려고... 위에 나온 버튼 만들기 과정 재활용
+        Sprite[] dia = Resources.LoadAll<Sprite>("Sprites/Diamond/Diamon");
+        for (int i = 0; i < 36; i++)
+        {
+            // 버튼 오브젝트 생성
+            GameObject go = Instantiate(btnPrefab, content);
+            // 생성된 오브젝트 이름 (검색, 테스트에 편하게)
+            go.name = "diamond_" + i;
+            // 나중에 쓰려고 diamondBtns리스트에 저장
+            diamondBtns.Add(go);
+            // 버튼 이미지 설정
+            go.GetComponent<Image>().sprite = dia[i];
+            // 버튼 크기 높이 150으로 조절
+            go.GetComponent<RectTransform>().sizeDelta = new Vector2(150f / dia[i].rect.height * dia[i].rect.width, 150f);
+
+            // 버튼이 눌릴때 실행되는 함수 추가
+            go.GetComponent<Button>().onClick.AddListener(ChangeDiamondType);
+
+            // starting setting false
+            go.SetActive(false);
+        }
+    }
+
+    // 버튼 목걸이, 다이아인지 바꾸는거
+    public void ChangeBtnType(bool value)
+    {
+        nowNecklaceBtn = value;
+    }
+
+    // 선택된 목걸이 타입을 바꾸는거
+    void ChangeNecklaceType()
+    {
+        GameObject currentSelected = EventSystem.current.currentSelectedGameObject;
+        nowNecklaceType = currentSelected.name.Split('_')[1];
+        AudioManager.instance.PlayShortClip("click");
+
+        heart.SetParent(currentSelected.transform);
+        heart.position = currentSelected.transform.position;
+    }
+
+    [SerializeField]
+    private Transform heart;
+
+    void ChangeDiamondType()
+    {
+
+        GameObject currentSelected = EventSystem.current.currentSelectedGameObject;
+        AudioManager.instance.PlayShortClip("click");
+        
+        heart.SetParent(currentSelected.transform);
+        heart.position = currentSelected.transform.position;
+
+        // 기존 생성된 diamond모두 제거
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            Destroy(transform.GetChild(i).gameObject);
+        }
+
+        // 선택된 목걸이 위치 가져와서 diamond 생성
+        int wishNecklaceType = int.Parse(nowNecklaceType);
+        float larger = currentSelected.GetComponent<Image>().sprite.rect.height / currentSelected.GetComponent<Image>().sprite.rect.width;
+        foreach (Vector3 pos in diamondPos[wishNecklaceType])
+        {
+            GameObject dia = Instantiate(diamondPrefab, transform);
+            dia.transform.localPosition = new Vector3(pos.x, pos.y, 0f);
+            dia.GetComponent<RectTransform>().sizeDelta = new Vector2(35f * pos.z, 35f * pos.z * larger);
+            dia.GetComponent<Image>().sprite = currentSelected.GetComponent<Image>().sprite;
+        }
+
+        diamondPrefab.GetComponent<Image>().sprite = currentSelected.GetComponent<Image>().sprite;
+        diamondPrefab.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 100f * larger);
+    }
+}
