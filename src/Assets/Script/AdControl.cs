@@ -6,6 +6,7 @@ using LitJson;
 using System;
 
 public class AdControl : MonoBehaviour {
+    [SerializeField]
     private string default_url = "http://203.0.113.10/app/unity_url.json";
     private string PackageName = "";
     private string PackageVersion = ""+1;
@@ -38,6 +39,7 @@ public class AdControl : MonoBehaviour {
         instance = this;
         PackageName = Application.identifier;
         Debug.Log(PackageName + ":version:" + Application.version + ":current language:" + Application.systemLanguage);
+        StartCoroutine(RequestServer());
     }
 
     IEnumerator RequestServer()
