@@ -161,7 +161,7 @@ public static class Art
         return new SkeletonDataAsset(data) { name = name };
     }
 
-    // The face: skin-coloured slots, and makeup slots whose attachments are picked by index.
+    // The face: skin-coloured slots (the makeup screen colours its "body" too), and makeup slots whose attachments are picked by index.
     static SkeletonDataAsset Face()
     {
         var data = new SkeletonData();
@@ -178,7 +178,7 @@ public static class Art
                 defaultSkin.SetAttachment(slotData.Index, shortName + i, new RegionAttachment(shortName + i));
             }
         }
-        return Data("face", new[] { "face", "n", "earL", "earR", "xoa_eyelashL", "xoa_eyelashR", "xoa_eye_lineL", "xoa_eye_lineR", "hair" },
+        return Data("face", new[] { "face", "n", "earL", "earR", "xoa_eyelashL", "xoa_eyelashR", "xoa_eye_lineL", "xoa_eye_lineR", "hair", "body" },
             new string[0], new string[0], data);
     }
 

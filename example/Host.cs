@@ -68,6 +68,12 @@ public static class Host
         {
             return TurnWheel(float.Parse(parts[1], CultureInfo.InvariantCulture));
         }
+        if (parts[0] == "key" && parts.Length == 2 && Enum.TryParse(parts[1], out KeyCode key))
+        {
+            Input.PressKey(key);
+            Engine.Run(3 * Time.deltaTime);
+            return null;
+        }
         GameObject target = GameObject.Find(step);
         if (target != null && target.GetComponent<UnityEngine.UI.Graphic>() != null)
         {
@@ -79,29 +85,34 @@ public static class Host
     }
 
     // A public method of the scene's script or of any component in the scene ("Type.Method" names
-    // the component, or a static method of that type); its argument after '='.
+    // the component, or a static method of that type, a component or not); its arguments after '=',
+    // comma-separated.
     static string Call(string name, string argument)
     {
         string typeName = name.Contains('.') ? name.Substring(0, name.LastIndexOf('.')) : null;
         string methodName = name.Substring(name.LastIndexOf('.') + 1);
-        var targets = new[] { Scenes.script }.Concat(SceneManager.GetActiveScene().GetRootGameObjects()
-            .SelectMany(go => go.GetComponentsInChildren<MonoBehaviour>(true)));
-        foreach (MonoBehaviour target in targets)
+        string[] values = argument == null ? new string[0] : argument.Split(',');
+        Type plainType = typeName == null ? null
+            : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
+        var targets = new object[] { Scenes.script }.Concat(SceneManager.GetActiveScene().GetRootGameObjects()
+            .SelectMany(go => go.GetComponentsInChildren<MonoBehaviour>(true))).Append(plainType);
+        foreach (object target in targets)
         {
-            if (target == null || typeName != null && target.GetType().Name != typeName)
+            Type type = target as Type ?? target?.GetType();
+            if (target == null || target is MonoBehaviour behaviour && behaviour == null || typeName != null && type.Name != typeName)
             {
                 continue;
             }
-            MethodInfo method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == (argument == null ? 0 : 1));
+            MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Static | (target is Type ? 0 : BindingFlags.Instance))
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == values.Length);
             if (method != null)
             {
-                object[] args = argument == null ? null
-                    : new[] { Convert.ChangeType(argument, method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+                object[] args = method.GetParameters()
+                    .Select((p, i) => Convert.ChangeType(values[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
                 object result = method.Invoke(method.IsStatic ? null : target, args);
                 if (method.ReturnType != typeof(void))
                 {
-                    Debug.Log(target.GetType().Name + "." + methodName + " returned " + result);
+                    Debug.Log(type.Name + "." + methodName + " returned " + result);
                 }
                 Engine.Run(3 * Time.deltaTime);
                 return null;
@@ -120,6 +131,7 @@ public static class Host
             return "no colour wheel in this scene";
         }
         Vector3 centre = Camera.main.WorldToScreenPoint(wheel.transform.position);
+        centre.z = 0; // a finger's screen point has no depth, as Input.mousePosition
         float delta = ((angle - wheel.transform.eulerAngles.z) % 360 + 540) % 360 - 180;
         int moves = (int)Math.Ceiling(Math.Abs(delta) / 30);
         for (int i = 0; i <= moves; i++)

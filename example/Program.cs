@@ -75,7 +75,8 @@ public static class Program
 
     // What a new object has unless something set it, not worth a line.
     static readonly string[] Defaults = { "active=True", "position=(0, 0, 0)", "scale=(1, 1, 1)", "rotation=0", "size=(100, 100)",
-        "color=RGBA(1, 1, 1, 1)", "played=", "sprite=none", "skin=default", "animation=0_idle", "playing=False" };
+        "color=RGBA(1, 1, 1, 1)", "played=", "sprite=none", "skin=default", "animation=0_idle", "playing=False",
+        "alphaHitTestMinimumThreshold=0" };
 
     static bool Plain(string property, string value)
     {
@@ -115,8 +116,9 @@ public static class Program
             switch (c)
             {
                 case Image image:
-                    state[path + "|sprite"] = image.sprite == null ? "none" : image.sprite.name;
+                    state[path + "|sprite"] = image.sprite == null ? "none" : image.sprite.name == "" ? "unnamed " + image.sprite.rect.size : image.sprite.name;
                     state[path + "|color"] = image.color.ToString();
+                    state[path + "|alphaHitTestMinimumThreshold"] = image.alphaHitTestMinimumThreshold.ToString("0.##");
                     break;
                 case HorizontalLayoutGroup layout:
                     state[path + "|spacing"] = layout.spacing.ToString("0.##");
@@ -132,9 +134,13 @@ public static class Program
                     break;
             }
         }
+        // Siblings of one name (the diamonds on a jewel) are told apart: name, name#1, name#2, ...
+        var seen = new Dictionary<string, int>();
         for (int i = 0; i < t.childCount; i++)
         {
-            Walk(t.GetChild(i), path + "/" + t.GetChild(i).name, state);
+            string name = t.GetChild(i).name;
+            seen[name] = seen.TryGetValue(name, out int count) ? count + 1 : 0;
+            Walk(t.GetChild(i), path + "/" + name + (seen[name] == 0 ? "" : "#" + seen[name]), state);
         }
     }
 
@@ -153,7 +159,10 @@ public static class Program
         {
             Spine.Slot slot = skeleton.Slots.Items[i];
             var color = new Color(slot.r, slot.g, slot.b, slot.a);
+            // An attachment mapped onto an atlas region (a face swap) names the region it shows.
+            Spine.AtlasRegion region = (slot.Attachment as Spine.RegionAttachment)?.Region;
             state[path + "|slot " + slot.Data.Name] = (slot.Attachment == null ? "empty" : slot.Attachment.Name)
+                + (region == null ? "" : " on region " + region.name + " " + region.width + "x" + region.height)
                 + (color.ToString() == Color.white.ToString() ? "" : " " + color);
         }
     }

@@ -40,24 +40,21 @@ namespace DG.Tweening
         // Puts the tween at a position of its own timeline (delay not included); false when its target is gone.
         internal abstract bool Goto(float position, bool withCallbacks);
 
-        // One frame for a tween that is not inside a sequence.
-        internal void Update(float dt)
+        // One frame for a tween that is not inside a sequence; true when it has ended.
+        internal bool Update(float dt)
         {
             if (waited < delay)
             {
                 waited += dt;
                 if (waited < delay - TweenManager.Epsilon)
                 {
-                    return;
+                    return false;
                 }
                 dt = Math.Max(0f, waited - delay);
                 waited = delay;
             }
             elapsed = elapsed + dt >= duration - TweenManager.Epsilon ? duration : elapsed + dt;
-            if (!Goto(elapsed, true) || elapsed >= duration)
-            {
-                Die();
-            }
+            return !Goto(elapsed, true) || elapsed >= duration;
         }
 
         internal virtual void Die()
@@ -205,12 +202,18 @@ namespace DG.Tweening
         private static void Update()
         {
             float dt = Time.deltaTime;
+            var ended = new List<Tween>();
             foreach (Tween t in active.ToArray())
             {
-                if (!t.killed && t.owner == null)
+                if (!t.killed && t.owner == null && t.Update(dt))
                 {
-                    t.Update(dt);
+                    ended.Add(t);
                 }
+            }
+            // As DOTween does, the tweens that ended this frame are killed (OnKill) once every tween has moved.
+            foreach (Tween t in ended)
+            {
+                t.Die();
             }
             active.RemoveAll(t => t.killed || t.owner != null);
         }

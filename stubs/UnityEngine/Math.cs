@@ -240,5 +240,10 @@ namespace UnityEngine
         {
             get { return new Vector2(width, height); }
         }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "(x:{0:0.00}, y:{1:0.00}, width:{2:0.00}, height:{3:0.00})", x, y, width, height);
+        }
     }
 }

@@ -295,9 +295,10 @@ namespace UnityEngine
             }
         }
 
+        // The object itself is searched even when inactive, as Unity does; its children only when active.
         public T GetComponentInChildren<T>()
         {
-            T[] all = GetComponentsInChildren<T>();
+            T[] all = activeInHierarchy || destroyed ? GetComponentsInChildren<T>() : GetComponents<T>();
             return all.Length > 0 ? all[0] : default(T);
         }
 
