@@ -26,16 +26,13 @@ namespace com.unity3d.player
         // Each call made, e.g. "playVideo dressBtn", "setBannerBottom true", "gamePause 1 level3".
         public readonly List<string> calls = new List<string>();
 
-        public bool adsInited { get; private set; }
         public bool bannerShown { get; private set; }
         public bool bannerBottom { get; private set; }
         public bool exitRequested { get; private set; }
-        public int videosPlayed { get; private set; }
 
         public void initAds()
         {
             Record("initAds");
-            adsInited = true;
         }
 
         public void showBanner()
@@ -76,7 +73,6 @@ namespace com.unity3d.player
             Record("playVideo " + type);
             if (adOpen && videoReady)
             {
-                videosPlayed++;
                 Debug.Log("Android: video played for " + type);
             }
             else

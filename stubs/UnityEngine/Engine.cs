@@ -80,7 +80,6 @@ namespace UnityEngine
                 LoadNow(scene);
             }
             Time.time += Time.deltaTime;
-            Time.frameCount++;
             Input.EndFrame();
         }
 
@@ -288,7 +287,6 @@ namespace UnityEngine
         }
 
         public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     public class AsyncOperation
@@ -297,11 +295,6 @@ namespace UnityEngine
 
         public bool isDone { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-
-        public float progress
-        {
-            get { return isDone ? 1 : 0.9f; }
-        }
     }
 }
 
