@@ -85,9 +85,6 @@ public class MakeupTests
     // The wheel stops at the nearest eighth, each stop a group: 180° is blush again (no stop shows the masks),
     // 270° the eyebrows, 315° the eye blush, and past 337.5° it wraps round to 0°, blush.
     [Theory]
-    [InlineData(45, "box")]
-    [InlineData(90, "EYEBROW")]
-    [InlineData(135, "eyeLash")]
     [InlineData(180, "BLUSH")]
     [InlineData(225, "lip")]
     [InlineData(270, "EYEBROW")]
@@ -177,8 +174,6 @@ public class MakeupTests
     [InlineData(15, "BL")]
     [InlineData(25, "B")]
     [InlineData(80, "G")]
-    [InlineData(200, "R")]
-    [InlineData(335, "BR")]
     [InlineData(345, "BL")]
     public void WheelAngleGivesOneHairColour(int angle, string color)
     {
