@@ -113,6 +113,7 @@ public class DressUpTests
     {
         Open("Princess_4", ("raceIndex", 2));
         Assert.Equal(30, Game.Named("shoesBtn_").Length);
+        Assert.Equal(new Vector2((166 + 157) * 30 + 166, 200).ToString(), Ui<RectTransform>("content").sizeDelta.ToString());
 
         Game.Step("shoesBtn_2");
 
@@ -134,7 +135,10 @@ public class DressUpTests
         Assert.Equal("2", PlayerPrefs.GetString("nowBagType"));
         Assert.Equal(new[] { "bagL2", "bagL2" }, new[] { Attachment("bag", "bag"), Attachment("bagBelt", "bagBelt") });
 
-        Game.Step("ChangeBtnType=false", "glove_4");
+        Transform heart = Game.Find("heart").transform;
+        Game.Step("ChangeBtnType=false");
+        Assert.Equal((Vector3.one * 100).ToString(), heart.position.ToString());
+        Game.Step("glove_4");
 
         Assert.Empty(Game.Named("bag_"));
         Assert.Equal(25, Game.Named("glove_").Length);

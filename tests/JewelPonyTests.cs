@@ -16,7 +16,11 @@ public class JewelPonyTests
         Assert.All(Content(), b => Assert.Equal(int.Parse(b.name.Split('_')[1]) % 2 == 1, b.GetComponent<ItemLock>() != null));
         Assert.Equal(10, Content().Length);
 
-        Game.Step("crown_2", "ChangeBtnType=false", "diamond_5");
+        Game.Step("crown_2");
+        Transform heart = Game.Find("heart").transform;
+        Game.Step("ChangeBtnType=false");
+        Assert.Equal((Vector3.one * 100).ToString(), heart.position.ToString());
+        Game.Step("diamond_5");
 
         Assert.Equal("2", Game.Find("jewel").GetComponent<Image>().sprite.name);
         AssertDiamonds("Diamon_5", 12.6f, -92.6f, 1.3f, -173.6f, 40.3f, 0.8f, -120, 123.4f, 0.8f, 11.5f, 195.9f, 1.2f,
@@ -116,10 +120,10 @@ public class JewelPonyTests
         Assert.Empty(Diamonds());
     }
 
-    // Spacing is 277 (necklace: 300) less the first button's width; the necklace measures the diamond button in diamond mode.
+    // Spacing is 277 (necklace: 300) less the width of the first button shown: the jewel's, or the diamond's in diamond mode.
     [Theory]
-    [InlineData("ChangeCrown", "crown_", 157, 3220, 157, 11202)]
-    [InlineData("ChangeEarrings", "earring_", 157, 3220, 157, 11202)]
+    [InlineData("ChangeCrown", "crown_", 157, 3220, 152, 11022)]
+    [InlineData("ChangeEarrings", "earring_", 157, 3220, 152, 11022)]
     [InlineData("ChangeNecklace", "necklace_", 180, 4000, 175, 13700)]
     public void SwitchingShowsTheJewelOrTheDiamondButtonsWithTheirSpacingAndWidth(string scene, string prefix,
         float spacing, float width, float diamondSpacing, float diamondWidth)

@@ -44,7 +44,7 @@ public class AdControl : MonoBehaviour {
 
     IEnumerator RequestServer()
     {
-        UnityWebRequest req = UnityWebRequest.Get(default_url);
+        using UnityWebRequest req = UnityWebRequest.Get(default_url);
 
         yield return req.SendWebRequest();
 
@@ -64,7 +64,7 @@ public class AdControl : MonoBehaviour {
                     yield break;
                 }
 
-                UnityWebRequest adReq = UnityWebRequest.Get((string)jsonData[PackageName]);
+                using UnityWebRequest adReq = UnityWebRequest.Get((string)jsonData[PackageName]);
                 yield return adReq.SendWebRequest();
 
                 if (adReq.error == null)
@@ -111,7 +111,7 @@ public class AdControl : MonoBehaviour {
     {
         string value = getValue (data, key);
         if (!value.Equals ("")) {
-            return float.Parse (value);
+            return float.Parse (value, System.Globalization.CultureInfo.InvariantCulture);
         }
         return 0;
     }

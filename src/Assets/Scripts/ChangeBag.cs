@@ -395,10 +395,10 @@ public class ChangeBag : MonoBehaviour
     }
     public void ChangeBtnType(bool value)
     {
-        nowBagBtn = value;
         if (nowBagBtn != value)
         {
             heart.position = Vector3.one * 100;
         }
+        nowBagBtn = value;
     }
 }

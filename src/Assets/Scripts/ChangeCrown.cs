@@ -84,7 +84,7 @@ public class ChangeCrown : MonoBehaviour
                 obj.SetActive(!value);
             }
 
-            float space = 277 - content.GetChild(0).GetComponent<RectTransform>().rect.width;
+            float space = 277 - (value ? this.crownBtns[0] : diamondBtns[0]).GetComponent<RectTransform>().rect.width;
             content.GetComponent<HorizontalLayoutGroup>().spacing = space;
             content.GetComponent<RectTransform>().sizeDelta = new Vector2((150 + space) * (value ? this.crownBtns.Count : diamondBtns.Count) + 150, 200);
         }
@@ -186,11 +186,11 @@ public class ChangeCrown : MonoBehaviour
     /// <param name="value">true为头饰按钮，false为钻石按钮</param>
     public void ChangeBtnType(bool value)
     {
-        this.nowCrownBtn = value;
         if (this.nowCrownBtn != value)
         {
             this.heart.transform.position = Vector3.one * 100;
         }
+        this.nowCrownBtn = value;
     }
 
     private void ChangeCrownType()

@@ -248,7 +248,7 @@ public class ChangeShoes : MonoBehaviour
 
         float spacing = 277 - content.GetChild(0).GetComponent<RectTransform>().rect.width;
         content.GetComponent<HorizontalLayoutGroup>().spacing = spacing;
-        content.GetComponent<RectTransform>().sizeDelta = new Vector2((166 + spacing) * 40 + 166, 200);
+        content.GetComponent<RectTransform>().sizeDelta = new Vector2((166 + spacing) * 30 + 166, 200);
     }
 
     string shoesId

@@ -26,7 +26,7 @@ public class ChangeEarrings : MonoBehaviour
             {
                 go.SetActive(!value);
             }
-            float spacing = 277f - content.GetChild(0).GetComponent<RectTransform>().rect.width;
+            float spacing = 277f - (value ? earringBtns[0] : diamondBtns[0]).GetComponent<RectTransform>().rect.width;
             content.GetComponent<HorizontalLayoutGroup>().spacing = spacing;
             content.GetComponent<RectTransform>().sizeDelta = new Vector2((150f + spacing) * (value ? earringBtns.Count : diamondBtns.Count) + 150f, 200f);
         }
