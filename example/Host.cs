@@ -66,7 +66,8 @@ public static class Host
         string[] parts = step.Split(new[] { '=' }, 2);
         if (parts[0] == "wheel" && parts.Length == 2)
         {
-            return TurnWheel(float.Parse(parts[1], CultureInfo.InvariantCulture));
+            return float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float angle)
+                ? TurnWheel(angle) : "not an angle: " + parts[1];
         }
         if (parts[0] == "key" && parts.Length == 2 && Enum.TryParse(parts[1], out KeyCode key))
         {
@@ -107,8 +108,16 @@ public static class Host
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == values.Length);
             if (method != null)
             {
-                object[] args = method.GetParameters()
-                    .Select((p, i) => Convert.ChangeType(values[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+                object[] args;
+                try
+                {
+                    args = method.GetParameters()
+                        .Select((p, i) => Convert.ChangeType(values[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+                }
+                catch (FormatException e)
+                {
+                    return name + "=" + argument + ": " + e.Message;
+                }
                 object result = method.Invoke(method.IsStatic ? null : target, args);
                 if (method.ReturnType != typeof(void))
                 {

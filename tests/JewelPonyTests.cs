@@ -136,6 +136,17 @@ public class JewelPonyTests
         AssertButtons(prefix, 10, spacing, width);
     }
 
+    // A step whose value after '=' is not one (a typo) says what was wrong and changes nothing.
+    [Fact]
+    public void StepWithAMistypedValueSaysSoAndChangesNothing()
+    {
+        Game.Open("ChangeCrown");
+
+        Assert.Equal("not an angle: abc", Host.Step("wheel=abc"));
+        Assert.StartsWith("ChangeBtnType=flase: ", Host.Step("ChangeBtnType=flase"));
+        AssertButtons("crown_", 10, 157, 3220);
+    }
+
     [Theory]
     [InlineData(0, "hair_", 22, "Hair_2", "hair_down", "hair_up")]
     [InlineData(1, "wing_", 30, "Wing_2", "wing_down", "wing_up")]
