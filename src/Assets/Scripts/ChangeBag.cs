@@ -87,13 +87,12 @@ public class ChangeBag : MonoBehaviour
             Slot slot = faceRenderer.skeleton.FindSlot("face");
             Attachment attachment = slot.Attachment;
             var region = atlas.FindRegion("face");
-            bool createCopyInstance = true;
+            bool createClonedAttachments = true;
             if (region != null)
             {
-                if (createCopyInstance && attachment != null)
+                if (createClonedAttachments && attachment != null)
                 {
-                    Attachment attachment2 = attachment.GetRemappedClone(region, true, true, scale);
-                    slot.Attachment = attachment2;
+                    slot.Attachment = attachment.GetRemappedClone(region, true, true, scale);
                 }
                 else
                 {
@@ -126,8 +125,8 @@ public class ChangeBag : MonoBehaviour
         Slot nS = faceRenderer.Skeleton.FindSlot("n");
         Slot xoalipupS = faceRenderer.Skeleton.FindSlot("xoa_lip_up");
         Slot xoalipdownS = faceRenderer.Skeleton.FindSlot("xoa_lip_down");
-        Slot ears = faceRenderer.Skeleton.FindSlot("earL");
-        Slot earL = faceRenderer.Skeleton.FindSlot("earR");
+        Slot earL = faceRenderer.Skeleton.FindSlot("earL");
+        Slot earR = faceRenderer.Skeleton.FindSlot("earR");
         Slot xoaeyelashRdown = faceRenderer.Skeleton.FindSlot("xoa_eyelashR_down");
         Slot xoaeyelashRup = faceRenderer.Skeleton.FindSlot("xoa_eyelashR_up");
         Slot xoaeyelashLdown = faceRenderer.Skeleton.FindSlot("xoa_eyelashL_down");
@@ -136,7 +135,7 @@ public class ChangeBag : MonoBehaviour
         Slot xoaeyelashR = faceRenderer.Skeleton.FindSlot("xoa_eyelashR");
         Slot xoaeyeL = faceRenderer.Skeleton.FindSlot("xoa_eye_lineL");
         Slot xoaeyeR = faceRenderer.Skeleton.FindSlot("xoa_eye_lineR");
-        Slot[] slots = { armRU, armLU, legR1, legR2, legL1, legL2, body2, armR, armL, handL, handL1, handR, handR1, faceS, nS, xoalipupS, xoalipdownS, ears, earL, xoaeyelashRdown, xoaeyelashRup, xoaeyelashLdown, xoaeyelashLup, xoaeyelashL, xoaeyelashR, xoaeyeL, xoaeyeR };
+        Slot[] slots = { armRU, armLU, legR1, legR2, legL1, legL2, body2, armR, armL, handL, handL1, handR, handR1, faceS, nS, xoalipupS, xoalipdownS, earL, earR, xoaeyelashRdown, xoaeyelashRup, xoaeyelashLdown, xoaeyelashLup, xoaeyelashL, xoaeyelashR, xoaeyeL, xoaeyeR };
         switch (raceIndex)
         {
             case 0:

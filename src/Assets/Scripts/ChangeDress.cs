@@ -41,17 +41,17 @@ public class ChangeDress : MonoBehaviour
             Atlas atlas = Resources.Load<SpineAtlasAsset>("Sprites/ReplaceImage/face" + faceIndex + "_Atlas").GetAtlas();
             float scale = faceAnim.skeletonDataAsset.scale;
             Slot sl = faceAnim.Skeleton.FindSlot("face");
-            Attachment newAttachment = sl.Attachment;
+            Attachment originalAttachment = sl.Attachment;
             AtlasRegion atlasRegion = atlas.FindRegion("face");
-            bool useOriginalRenderType = true;
+            bool createClonedAttachments = true;
             if (atlasRegion == null)
             {
                 sl.Attachment = null;
                 Debug.Log("获取不到想要的插槽");
             }
-            else if (useOriginalRenderType && newAttachment != null)
+            else if (createClonedAttachments && originalAttachment != null)
             {
-                sl.Attachment = newAttachment.GetRemappedClone(atlasRegion, true, true, scale);
+                sl.Attachment = originalAttachment.GetRemappedClone(atlasRegion, true, true, scale);
             }
             else
             {
@@ -76,7 +76,7 @@ public class ChangeDress : MonoBehaviour
         Slot armL = GetComponent<SkeletonRenderer>().skeleton.FindSlot("armL");
         Slot armRU = GetComponent<SkeletonRenderer>().skeleton.FindSlot("armRU");
         Slot armLU = GetComponent<SkeletonRenderer>().skeleton.FindSlot("armLU");
-        Slot faceanim = face.GetComponent<SkeletonRenderer>().skeleton.FindSlot("face");
+        Slot faceSlot = face.GetComponent<SkeletonRenderer>().skeleton.FindSlot("face");
         Slot n = face.GetComponent<SkeletonRenderer>().skeleton.FindSlot("n");
         Slot xoa_lip_up = face.GetComponent<SkeletonRenderer>().skeleton.FindSlot("xoa_lip_up");
         Slot xoa_lip_down = face.GetComponent<SkeletonRenderer>().skeleton.FindSlot("xoa_lip_down");
@@ -95,7 +95,7 @@ public class ChangeDress : MonoBehaviour
         {
             armRU, armLU, //手臂
             legR1, legR2, legL1, legL2, body2, armR, armL, //衣服
-            handL, handL1, handR, handR1, faceanim, n, xoa_lip_up, xoa_lip_down, earL, earR, xoa_eyelashR_down,
+            handL, handL1, handR, handR1, faceSlot, n, xoa_lip_up, xoa_lip_down, earL, earR, xoa_eyelashR_down,
             xoa_eyelashR_up, xoa_eyelashL_down, xoa_eyelashL_up, xoa_eyelashL, xoa_eyelashR, xoa_eye_lineL,
             xoa_eye_lineR
         };

@@ -101,7 +101,7 @@ public class ChangePose : MonoBehaviour
             var atlasAsset = Resources.Load<SpineAtlasAsset>("Sprites/ReplaceImage/face" + faceIndex + "_Atlas");
             var atlas = atlasAsset.GetAtlas();
             float reAttachmentScale = face_skeletonRenderer.skeletonDataAsset.scale;
-            bool cloneInheritedValues = true;
+            bool createClonedAttachments = true;
             Slot slot = face_skeletonRenderer.Skeleton.FindSlot("face");
             var oldAttachment = slot.Attachment;
             var reRegion = atlas.FindRegion("face");
@@ -110,7 +110,7 @@ public class ChangePose : MonoBehaviour
                 slot.Attachment = null;
                 Debug.Log("获取不到想要的插槽");
             }
-            else if (cloneInheritedValues && oldAttachment != null)
+            else if (createClonedAttachments && oldAttachment != null)
             {
                 slot.Attachment = oldAttachment.GetRemappedClone(reRegion, true, true, reAttachmentScale);
             }
@@ -121,68 +121,68 @@ public class ChangePose : MonoBehaviour
             }
         }
 
-        //修改肤色a
+        //修改肤色
         int raceIndex = PlayerPrefs.GetInt("raceIndex");
-        Slot handLType = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL");
-        Slot handL1Type = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL1");
-        Slot handL2Type = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL2");
-        Slot handL3Type = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL3");
-        Slot handL4Type = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL4");
+        Slot handL = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL");
+        Slot handL1 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL1");
+        Slot handL2 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL2");
+        Slot handL3 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL3");
+        Slot handL4 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL4");
 
-        Slot handRType = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR");
-        Slot handR1Type = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR1");
-        Slot handR2Type = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR2");
-        Slot handR3Type = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR3");
-        Slot handR4Type = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR4");
+        Slot handR = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR");
+        Slot handR1 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR1");
+        Slot handR2 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR2");
+        Slot handR3 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR3");
+        Slot handR4 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR4");
 
-        Slot legR1Type = GetComponent<SkeletonRenderer>().skeleton.FindSlot("legR1");
-        Slot legR2Type = GetComponent<SkeletonRenderer>().skeleton.FindSlot("legR2");
+        Slot legR1 = GetComponent<SkeletonRenderer>().skeleton.FindSlot("legR1");
+        Slot legR2 = GetComponent<SkeletonRenderer>().skeleton.FindSlot("legR2");
 
-        Slot legL1Type = GetComponent<SkeletonRenderer>().skeleton.FindSlot("legL1");
-        Slot legL2Type = GetComponent<SkeletonRenderer>().skeleton.FindSlot("legL2");
-        Slot body2Type = GetComponent<SkeletonRenderer>().skeleton.FindSlot("body2");
-        Slot armType = GetComponent<SkeletonRenderer>().skeleton.FindSlot("armR");
-        Slot armLType = GetComponent<SkeletonRenderer>().skeleton.FindSlot("armL");
-        Slot armRUType = GetComponent<SkeletonRenderer>().skeleton.FindSlot("armRU");
-        Slot armLUType = GetComponent<SkeletonRenderer>().skeleton.FindSlot("armLU");
+        Slot legL1 = GetComponent<SkeletonRenderer>().skeleton.FindSlot("legL1");
+        Slot legL2 = GetComponent<SkeletonRenderer>().skeleton.FindSlot("legL2");
+        Slot body2 = GetComponent<SkeletonRenderer>().skeleton.FindSlot("body2");
+        Slot armR = GetComponent<SkeletonRenderer>().skeleton.FindSlot("armR");
+        Slot armL = GetComponent<SkeletonRenderer>().skeleton.FindSlot("armL");
+        Slot armRU = GetComponent<SkeletonRenderer>().skeleton.FindSlot("armRU");
+        Slot armLU = GetComponent<SkeletonRenderer>().skeleton.FindSlot("armLU");
 
         //face
-        Slot faceType = face_skeletonRenderer.Skeleton.FindSlot("face");
-        Slot nType = face_skeletonRenderer.Skeleton.FindSlot("n");
-        Slot mouthType = face_skeletonRenderer.Skeleton.FindSlot("xoa_lip_up");
-        Slot mouthDownType = face_skeletonRenderer.Skeleton.FindSlot("xoa_lip_down");
-        Slot earLType = face_skeletonRenderer.Skeleton.FindSlot("earL");
-        Slot earRType = face_skeletonRenderer.Skeleton.FindSlot("earR");
-        Slot xoa_eyelashR_downType = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashR_down");
-        Slot xoa_eyelashR_upType = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashR_up");
-        Slot xoa_eyelashL_downType = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashL_down");
-        Slot xoa_eyelashL_upType = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashL_up");
-        Slot xoa_eyelashLType = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashL");
-        Slot xoa_eyelashRType = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashR");
-        Slot xoa_eye_lineLType = face_skeletonRenderer.Skeleton.FindSlot("xoa_eye_lineL");
-        Slot xoa_eye_lineRType = face_skeletonRenderer.Skeleton.FindSlot("xoa_eye_lineR");
+        Slot faceSlot = face_skeletonRenderer.Skeleton.FindSlot("face");
+        Slot neck = face_skeletonRenderer.Skeleton.FindSlot("n");
+        Slot xoa_lip_up = face_skeletonRenderer.Skeleton.FindSlot("xoa_lip_up");
+        Slot xoa_lip_down = face_skeletonRenderer.Skeleton.FindSlot("xoa_lip_down");
+        Slot earL = face_skeletonRenderer.Skeleton.FindSlot("earL");
+        Slot earR = face_skeletonRenderer.Skeleton.FindSlot("earR");
+        Slot xoa_eyelashR_down = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashR_down");
+        Slot xoa_eyelashR_up = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashR_up");
+        Slot xoa_eyelashL_down = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashL_down");
+        Slot xoa_eyelashL_up = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashL_up");
+        Slot xoa_eyelashL = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashL");
+        Slot xoa_eyelashR = face_skeletonRenderer.Skeleton.FindSlot("xoa_eyelashR");
+        Slot xoa_eye_lineL = face_skeletonRenderer.Skeleton.FindSlot("xoa_eye_lineL");
+        Slot xoa_eye_lineR = face_skeletonRenderer.Skeleton.FindSlot("xoa_eye_lineR");
 
         //小身体
-        Slot[] lowBodyOtherSlotTypeArr = {
+        Slot[] slots = {
             //小腿
-            armRUType,armLUType,
-            legR1Type,legR2Type,legL1Type,legL2Type,
+            armRU,armLU,
+            legR1,legR2,legL1,legL2,
             //小身体
-            body2Type,
-            armType,armLType,
+            body2,
+            armR,armL,
             //小手
-            handLType,handL1Type,handL2Type,handL3Type,handL4Type,
-            handRType,handR1Type,handR2Type,handR3Type,handR4Type,
+            handL,handL1,handL2,handL3,handL4,
+            handR,handR1,handR2,handR3,handR4,
             //脸
-            faceType,nType,mouthType,mouthDownType,
-            earLType,earRType,xoa_eyelashR_downType,xoa_eyelashR_upType,
-            xoa_eyelashL_downType,xoa_eyelashL_upType,xoa_eyelashLType,xoa_eyelashRType,
-            xoa_eye_lineLType,xoa_eye_lineRType
+            faceSlot,neck,xoa_lip_up,xoa_lip_down,
+            earL,earR,xoa_eyelashR_down,xoa_eyelashR_up,
+            xoa_eyelashL_down,xoa_eyelashL_up,xoa_eyelashL,xoa_eyelashR,
+            xoa_eye_lineL,xoa_eye_lineR
         };
         switch (raceIndex)
         {
             case 0://小白
-                foreach (Slot slot in lowBodyOtherSlotTypeArr)
+                foreach (Slot slot in slots)
                 {
                     slot.SetColor(UnityEngine.Color.white);
                 }
@@ -190,7 +190,7 @@ public class ChangePose : MonoBehaviour
                 face_skeletonRenderer.Skeleton.SetAttachment("xoa_ebL", "ebL" + raceIndex);
                 break;
             case 1://小棕
-                foreach (Slot slot in lowBodyOtherSlotTypeArr)
+                foreach (Slot slot in slots)
                 {
                     slot.SetColor(Init.HexToColor(5321256));
                 }
@@ -198,7 +198,7 @@ public class ChangePose : MonoBehaviour
                 face_skeletonRenderer.Skeleton.SetAttachment("xoa_ebL", "ebL6");
                 break;
             case 2://小红
-                foreach (Slot slot in lowBodyOtherSlotTypeArr)
+                foreach (Slot slot in slots)
                 {
                     slot.SetColor(Init.HexToColor(16631742));
                 }
@@ -206,7 +206,7 @@ public class ChangePose : MonoBehaviour
                 face_skeletonRenderer.Skeleton.SetAttachment("xoa_ebL", "ebL7");
                 break;
             case 3://小粉
-                foreach (Slot slot in lowBodyOtherSlotTypeArr)
+                foreach (Slot slot in slots)
                 {
                     slot.SetColor(Init.HexToColor(14126701));
                 }
@@ -218,7 +218,7 @@ public class ChangePose : MonoBehaviour
                 break;
         }
 
-        var colorDict = new string[][] {
+        var slotNames = new string[][] {
             new string[]{
                 "xoa_lenL",
                 "xoa_lenR"
@@ -242,21 +242,21 @@ public class ChangePose : MonoBehaviour
                 "xoa_eye_blushL"
             }
         };
-        foreach (string[] clolor in colorDict)
+        foreach (string[] group in slotNames)
         {
-            foreach (string color in clolor)
+            foreach (string slotName in group)
             {
-                Slot slot = face_skeletonRenderer.Skeleton.FindSlot(color);
+                Slot slot = face_skeletonRenderer.Skeleton.FindSlot(slotName);
                 List<Attachment> attachments = new List<Attachment>();
                 face_skeletonRenderer.skeleton.data.defaultSkin.FindAttachmentsForSlot(slot.data.index, attachments);
-                if (PlayerPrefs.HasKey(color))
+                if (PlayerPrefs.HasKey(slotName))
                 {
-                    if ("xoa_lip_up" == color)
+                    if ("xoa_lip_up" == slotName)
                     {
                         face_skeletonRenderer.Skeleton.FindSlot("xoa_lip_up").SetColor(UnityEngine.Color.white);
                         face_skeletonRenderer.Skeleton.FindSlot("xoa_lip_down").SetColor(UnityEngine.Color.white);
                     }
-                    face_skeletonRenderer.Skeleton.SetAttachment(color, PlayerPrefs.GetString(color));
+                    face_skeletonRenderer.Skeleton.SetAttachment(slotName, PlayerPrefs.GetString(slotName));
                 }
             }
         }

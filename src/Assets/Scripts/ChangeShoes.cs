@@ -56,11 +56,11 @@ public class ChangeShoes : MonoBehaviour
             //初始化
             SkeletonRenderer skeletonRenderer = face.GetComponent<SkeletonRenderer>();
             //读取存储的Atlas
-            Spine.Atlas atlasEyeshadow = Resources.Load<SpineAtlasAsset>("Sprites/ReplaceImage/face" + faceIndex + "_Atlas").GetAtlas();
+            Spine.Atlas atlas = Resources.Load<SpineAtlasAsset>("Sprites/ReplaceImage/face" + faceIndex + "_Atlas").GetAtlas();
             float uniformScale = skeletonRenderer.skeletonDataAsset.scale;
             Slot slot = skeletonRenderer.Skeleton.FindSlot("face");//获取要替换的插槽 例如 眼妆的插槽
             Attachment originalAttachment = slot.Attachment;//获取当前插槽下的图片
-            AtlasRegion region = atlasEyeshadow.FindRegion("face");
+            AtlasRegion region = atlas.FindRegion("face");
             bool createClonedAttachments = true;//创建重影 false只替换图片
             if (region == null)
             {

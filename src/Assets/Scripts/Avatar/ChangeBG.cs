@@ -184,7 +184,7 @@ public class ChangeBG : MonoBehaviour
             var slot = faceRenderer.Skeleton.FindSlot("face");
             var attachment=slot.Attachment;
             var region = atlas.FindRegion("face");
-            var inheritDeform = true;
+            var createClonedAttachments = true;
 
             if (region == null)
             {
@@ -192,7 +192,7 @@ public class ChangeBG : MonoBehaviour
                 slot.Attachment = null;
                 Debug.Log("获取不到想要的插槽");
             }
-            else if (inheritDeform && attachment != null)
+            else if (createClonedAttachments && attachment != null)
             {
                 slot.Attachment = attachment.GetRemappedClone(region, true, true, scale);
             }
@@ -204,40 +204,40 @@ public class ChangeBG : MonoBehaviour
         }
 
         int raceIndex = PlayerPrefs.GetInt("raceIndex");
-        Slot faceslotArmR = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL");
-        Slot faceslotArmR1 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL1");
-        Slot faceslotArmR2 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL2");
-        Slot faceslotArmR3 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL3");
-        Slot faceslotArmR4 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL4");
-        Slot faceslotArmL = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR");
-        Slot faceslotArmL1 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR1");
-        Slot faceslotArmL2 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR2");
-        Slot faceslotArmL3 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR3");
-        Slot faceslotArmL4 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR4");
-        Slot faceslotLegR1 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("legR1");
-        Slot faceslotLegR2 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("legR2");
-        Slot faceslotLegL1 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("legL1");
-        Slot faceslotLegL2 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("legL2");
-        Slot faceslotBody2 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("body2");
-        Slot faceslotShoulderR2 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("armR");
-        Slot faceslotShoulderL2 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("armL");
-        Slot faceslotShoulderR = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("armRU");
-        Slot faceslotShoulderL = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("armLU");
-        Slot faceslotFace = faceRenderer.Skeleton.FindSlot("face");
-        Slot faceslotNeck = faceRenderer.Skeleton.FindSlot("n");
-        Slot faceslotLip2 = faceRenderer.Skeleton.FindSlot("xoa_lip_up");
-        Slot faceslotLip4 = faceRenderer.Skeleton.FindSlot("xoa_lip_down");
-        Slot faceslotEar1 = faceRenderer.Skeleton.FindSlot("earL");
-        Slot faceslotEar2 = faceRenderer.Skeleton.FindSlot("earR");
-        Slot faceslotEyelashR1 = faceRenderer.Skeleton.FindSlot("xoa_eyelashR_down");
-        Slot faceslotEyelashR2 = faceRenderer.Skeleton.FindSlot("xoa_eyelashR_up");
-        Slot faceslotEyelashL1 = faceRenderer.Skeleton.FindSlot("xoa_eyelashL_down");
-        Slot faceslotEyelashL2 = faceRenderer.Skeleton.FindSlot("xoa_eyelashL_up");
-        Slot faceslotEyelashL = faceRenderer.Skeleton.FindSlot("xoa_eyelashL");
-        Slot faceslotEyelashR = faceRenderer.Skeleton.FindSlot("xoa_eyelashR");
-        Slot faceslotEyeShadow2 = faceRenderer.Skeleton.FindSlot("xoa_eye_lineL");
-        Slot faceslotEyeShadow1 = faceRenderer.Skeleton.FindSlot("xoa_eye_lineR");
-        Slot[] slotArray = { faceslotShoulderR, faceslotShoulderL, faceslotLegR1, faceslotLegR2, faceslotLegL1, faceslotLegL2,faceslotBody2,faceslotShoulderR2,faceslotShoulderL2, faceslotArmR, faceslotArmR1, faceslotArmR2, faceslotArmR3, faceslotArmR4, faceslotArmL, faceslotArmL1, faceslotArmL2, faceslotArmL3, faceslotArmL4,faceslotFace, faceslotNeck, faceslotLip2, faceslotLip4, faceslotEar1, faceslotEar2, faceslotEyelashR1, faceslotEyelashR2, faceslotEyelashL1, faceslotEyelashL2, faceslotEyelashL, faceslotEyelashR, faceslotEyeShadow2, faceslotEyeShadow1 };
+        Slot handL = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL");
+        Slot handL1 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL1");
+        Slot handL2 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL2");
+        Slot handL3 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL3");
+        Slot handL4 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handL4");
+        Slot handR = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR");
+        Slot handR1 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR1");
+        Slot handR2 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR2");
+        Slot handR3 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR3");
+        Slot handR4 = hand.GetComponent<SkeletonRenderer>().skeleton.FindSlot("handR4");
+        Slot legR1 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("legR1");
+        Slot legR2 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("legR2");
+        Slot legL1 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("legL1");
+        Slot legL2 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("legL2");
+        Slot body2 = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("body2");
+        Slot armR = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("armR");
+        Slot armL = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("armL");
+        Slot armRU = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("armRU");
+        Slot armLU = this.GetComponent<SkeletonRenderer>().skeleton.FindSlot("armLU");
+        Slot faceSlot = faceRenderer.Skeleton.FindSlot("face");
+        Slot neck = faceRenderer.Skeleton.FindSlot("n");
+        Slot xoa_lip_up = faceRenderer.Skeleton.FindSlot("xoa_lip_up");
+        Slot xoa_lip_down = faceRenderer.Skeleton.FindSlot("xoa_lip_down");
+        Slot earL = faceRenderer.Skeleton.FindSlot("earL");
+        Slot earR = faceRenderer.Skeleton.FindSlot("earR");
+        Slot xoa_eyelashR_down = faceRenderer.Skeleton.FindSlot("xoa_eyelashR_down");
+        Slot xoa_eyelashR_up = faceRenderer.Skeleton.FindSlot("xoa_eyelashR_up");
+        Slot xoa_eyelashL_down = faceRenderer.Skeleton.FindSlot("xoa_eyelashL_down");
+        Slot xoa_eyelashL_up = faceRenderer.Skeleton.FindSlot("xoa_eyelashL_up");
+        Slot xoa_eyelashL = faceRenderer.Skeleton.FindSlot("xoa_eyelashL");
+        Slot xoa_eyelashR = faceRenderer.Skeleton.FindSlot("xoa_eyelashR");
+        Slot xoa_eye_lineL = faceRenderer.Skeleton.FindSlot("xoa_eye_lineL");
+        Slot xoa_eye_lineR = faceRenderer.Skeleton.FindSlot("xoa_eye_lineR");
+        Slot[] slotArray = { armRU, armLU, legR1, legR2, legL1, legL2,body2,armR,armL, handL, handL1, handL2, handL3, handL4, handR, handR1, handR2, handR3, handR4,faceSlot, neck, xoa_lip_up, xoa_lip_down, earL, earR, xoa_eyelashR_down, xoa_eyelashR_up, xoa_eyelashL_down, xoa_eyelashL_up, xoa_eyelashL, xoa_eyelashR, xoa_eye_lineL, xoa_eye_lineR };
 
         switch (raceIndex)
         {

@@ -58,12 +58,12 @@ public class FaceOthers : MonoBehaviour
                 var slot = skeletonRenderer.Skeleton.FindSlot("face");
                 attachment = slot.Attachment;
                 var region = atlasMain.FindRegion("face");
-                bool useOriginalRotation = true;
+                bool createClonedAttachments = true;
                 if (region == null)
                 {
                     slot.Attachment = null;
                     Debug.Log("获取不到想要的插槽");
-                }else if (useOriginalRotation && attachment != null)
+                }else if (createClonedAttachments && attachment != null)
                 {
                     slot.Attachment = attachment.GetRemappedClone(region, true, true, scale);
                 }
@@ -165,9 +165,9 @@ public class FaceOthers : MonoBehaviour
     {
         var oldPos = Camera.main.ScreenToWorldPoint(oldMousePos+new Vector3(0,0,100)) - wheel.position;
         var newPos = Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 100)) - wheel.position;
-        bool a = newPos.y * oldPos.x < newPos.x * oldPos.y;
+        bool clockwise = newPos.y * oldPos.x < newPos.x * oldPos.y;
         wheel.localRotation = Quaternion.Euler(0f, 0f,
-            wheel.eulerAngles.z + (a ? -1 : 1) * Vector3.Angle(oldPos, newPos));
+            wheel.eulerAngles.z + (clockwise ? -1 : 1) * Vector3.Angle(oldPos, newPos));
         oldMousePos = Input.mousePosition;
     }
     public void OnPointUp()
@@ -312,7 +312,7 @@ public class FaceOthers : MonoBehaviour
         heart.transform.position = slt.transform.position;
         heart.transform.SetParent(slt.transform);
 
-        string[][] dels = new string[7][] 
+        string[][] slotNames = new string[7][] 
         {
             new[] { "xoa_pink" },
             new[] { "xoa_lenL","xoa_lenR" },
@@ -322,7 +322,7 @@ public class FaceOthers : MonoBehaviour
             new[] { "xoa_lip_up","xoa_lip_down" },
             new[] { "xoa_eye_blushR", "xoa_eye_blushL" },
         };
-        foreach (var item in dels[nowBtnType])
+        foreach (var item in slotNames[nowBtnType])
         {
             if (item== "xoa_lip_up")
             {

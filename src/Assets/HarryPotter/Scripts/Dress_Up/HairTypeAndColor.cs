@@ -40,22 +40,22 @@ public class HairTypeAndColor : MonoBehaviour
     /// </summary>
     private void InitLastScene()
     {
-        SkeletonRenderer skeletonRenderer0 = face.GetComponent<SkeletonRenderer>();
-        int viewportWidth = PlayerPrefs.GetInt("faceIndex");
-        if (viewportWidth!=-1)
+        SkeletonRenderer faceRenderer = face.GetComponent<SkeletonRenderer>();
+        int faceIndex = PlayerPrefs.GetInt("faceIndex");
+        if (faceIndex!=-1)
         {
-            float scale = skeletonRenderer0.skeletonDataAsset.scale;
-            var atlasMain = Resources.Load<SpineAtlasAsset>("Sprites/ReplaceImage/face" + viewportWidth + "_Atlas").GetAtlas();
-            var slot = skeletonRenderer0.Skeleton.FindSlot("face");
+            float scale = faceRenderer.skeletonDataAsset.scale;
+            var atlasMain = Resources.Load<SpineAtlasAsset>("Sprites/ReplaceImage/face" + faceIndex + "_Atlas").GetAtlas();
+            var slot = faceRenderer.Skeleton.FindSlot("face");
             Attachment attachment = slot.Attachment;
             var region = atlasMain.FindRegion("face");
-            bool useOriginalRotation = true;
+            bool createClonedAttachments = true;
             if (region == null)
             {
                 slot.Attachment = null;
                 Debug.Log("获取不到想要的插槽");
             }
-            else if (useOriginalRotation && attachment != null)
+            else if (createClonedAttachments && attachment != null)
             {
                 slot.Attachment = attachment.GetRemappedClone(region, true, true, scale);
             }
@@ -68,35 +68,35 @@ public class HairTypeAndColor : MonoBehaviour
 
         int index = PlayerPrefs.GetInt("raceIndex");
 
-        SkeletonRenderer skeletonRenderer1 = hand.GetComponent<SkeletonRenderer>();
+        SkeletonRenderer handRenderer = hand.GetComponent<SkeletonRenderer>();
 
-        var handL = skeletonRenderer1.skeleton.FindSlot("handL");
-        var handL1 = skeletonRenderer1.skeleton.FindSlot("handL1");
-        var handR = skeletonRenderer1.skeleton.FindSlot("handR");
-        var handR1 = skeletonRenderer1.skeleton.FindSlot("handR1");
+        var handL = handRenderer.skeleton.FindSlot("handL");
+        var handL1 = handRenderer.skeleton.FindSlot("handL1");
+        var handR = handRenderer.skeleton.FindSlot("handR");
+        var handR1 = handRenderer.skeleton.FindSlot("handR1");
 
-        SkeletonRenderer skeletonRenderer2 = GetComponent<SkeletonRenderer>();
+        SkeletonRenderer bodyRenderer = GetComponent<SkeletonRenderer>();
 
-        Slot body2 = skeletonRenderer2.skeleton.FindSlot("body2");
-        Slot armR = skeletonRenderer2.skeleton.FindSlot("armR");
-        Slot armL = skeletonRenderer2.skeleton.FindSlot("armL");
-        Slot armRU = skeletonRenderer2.skeleton.FindSlot("armRU");
-        Slot armLU = skeletonRenderer2.skeleton.FindSlot("armLU");
+        Slot body2 = bodyRenderer.skeleton.FindSlot("body2");
+        Slot armR = bodyRenderer.skeleton.FindSlot("armR");
+        Slot armL = bodyRenderer.skeleton.FindSlot("armL");
+        Slot armRU = bodyRenderer.skeleton.FindSlot("armRU");
+        Slot armLU = bodyRenderer.skeleton.FindSlot("armLU");
 
-        Slot faceSlot = skeletonRenderer0.Skeleton.FindSlot("face");
-        var neck = skeletonRenderer0.Skeleton.FindSlot("n");
-        var xoa_lip_up = skeletonRenderer0.Skeleton.FindSlot("xoa_lip_up");
-        var xoa_lip_down = skeletonRenderer0.Skeleton.FindSlot("xoa_lip_down");
-        var earL = skeletonRenderer0.Skeleton.FindSlot("earL");
-        var earR = skeletonRenderer0.Skeleton.FindSlot("earR");
-        var xoa_eyelashR_down = skeletonRenderer0.Skeleton.FindSlot("xoa_eyelashR_down");
-        var xoa_eyelashR_up = skeletonRenderer0.Skeleton.FindSlot("xoa_eyelashR_up");
-        var xoa_eyelashL_down = skeletonRenderer0.Skeleton.FindSlot("xoa_eyelashL_down");
-        var xoa_eyelashL_up = skeletonRenderer0.Skeleton.FindSlot("xoa_eyelashL_up");
-        var xoa_eyelashL = skeletonRenderer0.Skeleton.FindSlot("xoa_eyelashL");
-        var xoa_eyelashR = skeletonRenderer0.Skeleton.FindSlot("xoa_eyelashR");
-        var xoa_eye_lineL = skeletonRenderer0.Skeleton.FindSlot("xoa_eye_lineL");
-        var xoa_eye_lineR = skeletonRenderer0.Skeleton.FindSlot("xoa_eye_lineR");
+        Slot faceSlot = faceRenderer.Skeleton.FindSlot("face");
+        var neck = faceRenderer.Skeleton.FindSlot("n");
+        var xoa_lip_up = faceRenderer.Skeleton.FindSlot("xoa_lip_up");
+        var xoa_lip_down = faceRenderer.Skeleton.FindSlot("xoa_lip_down");
+        var earL = faceRenderer.Skeleton.FindSlot("earL");
+        var earR = faceRenderer.Skeleton.FindSlot("earR");
+        var xoa_eyelashR_down = faceRenderer.Skeleton.FindSlot("xoa_eyelashR_down");
+        var xoa_eyelashR_up = faceRenderer.Skeleton.FindSlot("xoa_eyelashR_up");
+        var xoa_eyelashL_down = faceRenderer.Skeleton.FindSlot("xoa_eyelashL_down");
+        var xoa_eyelashL_up = faceRenderer.Skeleton.FindSlot("xoa_eyelashL_up");
+        var xoa_eyelashL = faceRenderer.Skeleton.FindSlot("xoa_eyelashL");
+        var xoa_eyelashR = faceRenderer.Skeleton.FindSlot("xoa_eyelashR");
+        var xoa_eye_lineL = faceRenderer.Skeleton.FindSlot("xoa_eye_lineL");
+        var xoa_eye_lineR = faceRenderer.Skeleton.FindSlot("xoa_eye_lineR");
         Slot[] colorSlots = new[] { armLU, armRU, body2, armR, armL, handL, handL1, handR, handR1,
             faceSlot, neck,xoa_lip_up,xoa_lip_down,earL,earR,
                xoa_eyelashR_down,xoa_eyelashR_up,xoa_eyelashL_down,xoa_eyelashL_up,xoa_eyelashL,xoa_eyelashR
@@ -111,8 +111,8 @@ public class HairTypeAndColor : MonoBehaviour
                     s.SetColor(Color.white);
                 }
 
-                skeletonRenderer0.Skeleton.SetAttachment("xoa_ebR", "ebR0");
-                skeletonRenderer0.Skeleton.SetAttachment("xoa_ebL", "ebL0");
+                faceRenderer.Skeleton.SetAttachment("xoa_ebR", "ebR0");
+                faceRenderer.Skeleton.SetAttachment("xoa_ebL", "ebL0");
                 break;
             case 1:
                 //黑
@@ -120,24 +120,24 @@ public class HairTypeAndColor : MonoBehaviour
                 {
                     s.SetColor(Init.HexToColor(5321256));
                 }
-                skeletonRenderer0.Skeleton.SetAttachment("xoa_ebR", "ebR6");
-                skeletonRenderer0.Skeleton.SetAttachment("xoa_ebL", "ebL6");
+                faceRenderer.Skeleton.SetAttachment("xoa_ebR", "ebR6");
+                faceRenderer.Skeleton.SetAttachment("xoa_ebL", "ebL6");
                 break;
             case 2:
                 foreach (var s in colorSlots)
                 {
                     s.SetColor(Init.HexToColor(16631742));
                 }
-                skeletonRenderer0.Skeleton.SetAttachment("xoa_ebR", "ebR7");
-                skeletonRenderer0.Skeleton.SetAttachment("xoa_ebL", "ebL7");
+                faceRenderer.Skeleton.SetAttachment("xoa_ebR", "ebR7");
+                faceRenderer.Skeleton.SetAttachment("xoa_ebL", "ebL7");
                 break;
             case 3:
                 foreach (var s in colorSlots)
                 {
                     s.SetColor(Init.HexToColor(14126701));
                 }
-                skeletonRenderer0.Skeleton.SetAttachment("xoa_ebR", "ebR6");
-                skeletonRenderer0.Skeleton.SetAttachment("xoa_ebL", "ebL6");
+                faceRenderer.Skeleton.SetAttachment("xoa_ebR", "ebR6");
+                faceRenderer.Skeleton.SetAttachment("xoa_ebL", "ebL6");
 
                 break;
             default:
@@ -145,7 +145,7 @@ public class HairTypeAndColor : MonoBehaviour
                 break;
         }
 
-        string[][] dels = new string[5][]
+        string[][] slotNames = new string[5][]
         {
             new[] { "xoa_lenL","xoa_lenR" },
             new[] { "xoa_ebL","xoa_ebR" },
@@ -153,22 +153,22 @@ public class HairTypeAndColor : MonoBehaviour
             new[] { "xoa_lip_up", "xoa_lip_down" },
             new[] { "xoa_eye_blushR", "xoa_eye_blushL" },
         };
-        foreach (var dd in dels)
+        foreach (var group in slotNames)
         {
-            foreach (var d in dd)
+            foreach (var slotName in group)
             {
-                Slot slot = skeletonRenderer0.Skeleton.FindSlot(d);
+                Slot slot = faceRenderer.Skeleton.FindSlot(slotName);
                 List<Attachment> attachments = new List<Attachment>();
-                skeletonRenderer0.skeleton.data.defaultSkin.FindAttachmentsForSlot(slot.data.index, attachments);
+                faceRenderer.skeleton.data.defaultSkin.FindAttachmentsForSlot(slot.data.index, attachments);
 
-                if (PlayerPrefs.HasKey(d))
+                if (PlayerPrefs.HasKey(slotName))
                 {
-                    if ("xoa_lip_up" == d)
+                    if ("xoa_lip_up" == slotName)
                     {
-                        skeletonRenderer0.Skeleton.FindSlot("xoa_lip_up").SetColor(Color.white);
-                        skeletonRenderer0.Skeleton.FindSlot("xoa_lip_down").SetColor(Color.white);
+                        faceRenderer.Skeleton.FindSlot("xoa_lip_up").SetColor(Color.white);
+                        faceRenderer.Skeleton.FindSlot("xoa_lip_down").SetColor(Color.white);
                     }
-                    skeletonRenderer0.Skeleton.SetAttachment(d, PlayerPrefs.GetString(d));
+                    faceRenderer.Skeleton.SetAttachment(slotName, PlayerPrefs.GetString(slotName));
                 }
             }
         }
@@ -215,9 +215,9 @@ public class HairTypeAndColor : MonoBehaviour
     {
         var oldPos = Camera.main.ScreenToWorldPoint(oldMousePos + new Vector3(0, 0, 100)) - wheel.position;
         var newPos = Camera.main.ScreenToWorldPoint(Input.mousePosition + new Vector3(0, 0, 100)) - wheel.position;
-        bool a = newPos.y * oldPos.x < newPos.x * oldPos.y;
+        bool clockwise = newPos.y * oldPos.x < newPos.x * oldPos.y;
         wheel.localRotation = Quaternion.Euler(0f, 0f,
-            wheel.eulerAngles.z + (a ? -1 : 1) * Vector3.Angle(oldPos, newPos));
+            wheel.eulerAngles.z + (clockwise ? -1 : 1) * Vector3.Angle(oldPos, newPos));
         oldMousePos = Input.mousePosition;
     }
     public void OnPointUp()
