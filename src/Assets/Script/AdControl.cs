@@ -116,8 +116,8 @@ public class AdControl : MonoBehaviour {
         return 0;
     }
 
-    string decrypt(string ssoToken){
-        string[] arr = ssoToken.Split('%');
+    string decrypt(string encrypted){
+        string[] arr = encrypted.Split('%');
         string result = "";
         for(int i=0;i<arr.Length-1;i++){
             result += (char)((int.Parse(arr[i]))-27);

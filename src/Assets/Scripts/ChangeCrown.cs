@@ -216,16 +216,16 @@ public class ChangeCrown : MonoBehaviour
 
         //根据当前的头饰类型创建对应数量的钻石
         int type = int.Parse(this.nowCrownType);
-        float heightD = obj.GetComponent<Image>().sprite.rect.height / obj.GetComponent<Image>().sprite.rect.width;
+        float heightRatio = obj.GetComponent<Image>().sprite.rect.height / obj.GetComponent<Image>().sprite.rect.width;
         foreach (Vector3 v3 in diamondPos[type])
         {
             var newObj = Instantiate(this.diamondPrefab, transform);
             newObj.transform.localPosition = new Vector3(v3.x, v3.y, 0);
-            newObj.GetComponent<RectTransform>().sizeDelta = new Vector2(35 * v3.z, 35 * v3.z * heightD);
+            newObj.GetComponent<RectTransform>().sizeDelta = new Vector2(35 * v3.z, 35 * v3.z * heightRatio);
             newObj.GetComponent<Image>().sprite = obj.GetComponent<Image>().sprite;
         }
 
         this.diamondPrefab.GetComponent<Image>().sprite = obj.GetComponent<Image>().sprite;
-        diamondPrefab.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100 * heightD);
+        diamondPrefab.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100 * heightRatio);
     }
 }

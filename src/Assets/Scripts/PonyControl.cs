@@ -79,8 +79,8 @@ public class PonyControl : MonoBehaviour
             }
 
             float spacing = 100;
-            float btnSpacing = 180;
-            content.GetComponent<RectTransform>().sizeDelta = new Vector2((btnSpacing + spacing)* btns[int.Parse(value)].Count + btnSpacing, 200);
+            float btnWidth = 180;
+            content.GetComponent<RectTransform>().sizeDelta = new Vector2((btnWidth + spacing)* btns[int.Parse(value)].Count + btnWidth, 200);
         }
     }
     private void CreateBtns()
@@ -133,9 +133,9 @@ public class PonyControl : MonoBehaviour
             }
         }
         float spacing = 100;
-        float btnSpacing = 180;
+        float btnWidth = 180;
         content.GetComponent<HorizontalLayoutGroup>().spacing = spacing;
-        content.GetComponent<RectTransform>().sizeDelta = new Vector2((btnSpacing + spacing)* nums[0] + btnSpacing, 200);
+        content.GetComponent<RectTransform>().sizeDelta = new Vector2((btnWidth + spacing)* nums[0] + btnWidth, 200);
     }
 
     public void ChangeBtnType()

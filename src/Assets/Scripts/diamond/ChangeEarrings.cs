@@ -184,17 +184,17 @@ public class ChangeEarrings : MonoBehaviour
         }
 
         // 선택된 귀걸이 위치 가져와서 diamond 생성
-        int wishEarringType = int.Parse(nowEarringType);
-        float larger = currentSelected.GetComponent<Image>().sprite.rect.height / currentSelected.GetComponent<Image>().sprite.rect.width;
-        foreach (Vector3 pos in diamondPos[wishEarringType])
+        int type = int.Parse(nowEarringType);
+        float heightRatio = currentSelected.GetComponent<Image>().sprite.rect.height / currentSelected.GetComponent<Image>().sprite.rect.width;
+        foreach (Vector3 pos in diamondPos[type])
         {
             GameObject dia = Instantiate(diamondPrefab, transform);
             dia.transform.localPosition = new Vector3(pos.x, pos.y, 0f);
-            dia.GetComponent<RectTransform>().sizeDelta = new Vector2(35f * pos.z, 35f * pos.z * larger);
+            dia.GetComponent<RectTransform>().sizeDelta = new Vector2(35f * pos.z, 35f * pos.z * heightRatio);
             dia.GetComponent<Image>().sprite = currentSelected.GetComponent<Image>().sprite;
         }
 
         diamondPrefab.GetComponent<Image>().sprite = currentSelected.GetComponent<Image>().sprite;
-        diamondPrefab.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 100f * larger);
+        diamondPrefab.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 100f * heightRatio);
     }
 }
